@@ -1,4 +1,3 @@
-using PlatformerSettings;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;

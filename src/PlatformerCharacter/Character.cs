@@ -43,7 +43,21 @@ namespace PlatformerCharacter
             _weapon = GetComponent<WeaponManager>();
             _input = GetComponent<StarterAssetsInputs>();
             _combat = GetComponent<CharacterCombat>();
+            itemSlot = GetComponent<InteractableItemSlot>();
             UpdateHealthBar();
+        }
+
+        /// <summary>
+        /// Each interact press reaches the objective the player stands in once.
+        /// </summary>
+        private void Update()
+        {
+            if (!_input.interact)
+                return;
+
+            _input.interact = false;
+            if (interactableObjective)
+                interactableObjective.Interact(this);
         }
 
         /// <summary>

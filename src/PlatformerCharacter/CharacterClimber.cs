@@ -281,10 +281,7 @@ namespace PlatformerCharacter
         private bool IsOnClimbableSurface()
         {
             bool hitCross = WallCheck();
-            // Passes the local position as a world offset, unlike the other callers, which pass
-            // the world-space difference; the two only agree when the player has no rotation or
-            // scale.
-            bool hitDiagonal = WallCheck(ledgeCheckTransform.localPosition);
+            bool hitDiagonal = WallCheck(ledgeCheckTransform.position - transform.position);
 
             return hitCross && hitDiagonal;            
         }

@@ -132,8 +132,8 @@ namespace PlatformerCharacter
                 transform.rotation = Quaternion.LookRotation(targetPosition - transform.position);
 
                 //Make rotate look towards target
-                state.Disable(CharacterState.DisabledNoGravity, lateUpdateCall: (value) =>
-                        transform.rotation = Quaternion.LookRotation(Vector3.Scale(targetPosition, (Vector3.right + Vector3.forward)) - Vector3.Scale(transform.position, (Vector3.right + Vector3.forward))), 2);
+                state.Disable(CharacterState.DisabledNoGravity, duringDisable: (value) =>
+                        transform.rotation = Quaternion.LookRotation(Vector3.Scale(targetPosition, (Vector3.right + Vector3.forward)) - Vector3.Scale(transform.position, (Vector3.right + Vector3.forward))), duration: 2);
 
                 //Trigger animations
                 animator.SetTrigger(animatorHelper._animIDExecute);

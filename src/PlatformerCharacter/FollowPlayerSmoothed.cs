@@ -31,10 +31,9 @@ namespace PlatformerCharacter
             else if (Mathf.Abs(heightDifference) > maxHeightDifference)
             {
                 // The clamp turns the difference into a direction once it is past ±1, then moves
-                // by the excess over the limit. With a limit of 2 and a gap of 3, Y goes up by 1.
-                // For negative gaps the Abs term adds the limit instead of taking it away, so -3
-                // gives a move of -5.
-                currentY = transform.position.y + (Mathf.Clamp(heightDifference, -1, 1) * (Mathf.Abs(heightDifference - maxHeightDifference)));
+                // by the excess over the limit. With a limit of 2, a gap of 3 moves Y up by 1 and
+                // a gap of -3 moves it down by 1.
+                currentY = transform.position.y + (Mathf.Clamp(heightDifference, -1, 1) * (Mathf.Abs(heightDifference) - maxHeightDifference));
             }
             else
                 currentY = transform.position.y;

@@ -144,6 +144,7 @@ namespace PlatformerCharacter
             else if (NotDisabled())
             {
                 Movement(out velocity, isGrounded);
+                Roll(isGrounded);
                 if (!rolling)
                 {
                     Jumping(ref isGrounded);

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in keeps static state, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game as the start program does, with its save in a fresh temporary folder.</summary>
+static class Game
+{
+    public static string SaveFolder { get; private set; }
+
+    public static void NewSave()
+    {
+        SaveFolder = Path.Combine(Path.GetTempPath(), "stealth-platformer-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
+        EngineLoop.Reset();
+    }
+
+    /// <summary>A new run of the program on the current save.</summary>
+    public static void Start()
+    {
+        EngineLoop.Reset();
+        Host.Start();
+    }
+
+    public static void Play(params string[] lines)
+    {
+        foreach (var line in lines)
+            Host.Run(line);
+    }
+
+    public static GameObject Player => GameObject.FindGameObjectWithTag("Player");
+}
