@@ -26,7 +26,7 @@ public class AnimationClips : MonoBehaviour
     }
 
     public List<ClipEvent> events;
-    [SerializeField] private string groundedParameter;
+    [SerializeField] private string groundedParameter = "";
     [SerializeField] private float stepInterval = 0.4f;
 
     private Animator animator;

@@ -25,6 +25,14 @@ static class Game
         Host.Start();
     }
 
+    /// <summary>A new user's first run: the start menu's StartGame, then the opening glide to the ground.</summary>
+    public static void StartPlaying()
+    {
+        NewSave();
+        Start();
+        Play("click StartMenu.StartGame", "wait 150");
+    }
+
     public static void Play(params string[] lines)
     {
         foreach (var line in lines)

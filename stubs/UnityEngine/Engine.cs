@@ -304,8 +304,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Public or [SerializeField] fields, and every field of the stand-in's own components.</summary>
         internal static bool IsSerialized(FieldInfo field) =>
-            field.FieldType.Assembly == typeof(Object).Assembly && field.DeclaringType.Assembly == typeof(Object).Assembly
+            field.DeclaringType.Assembly == typeof(Object).Assembly
             || (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute));
 
         /// <summary>Serialized strings, lists, arrays and serializable classes start non-null.</summary>
