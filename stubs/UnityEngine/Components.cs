@@ -296,6 +296,7 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var value) ? value : 0;
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+        internal static void ResetAxes() => axes.Clear();
     }
 }
 
