@@ -62,7 +62,9 @@ public class AnimationClips : MonoBehaviour
     private IEnumerator Fire(ClipEvent clipEvent)
     {
         yield return new WaitForSeconds(clipEvent.time);
-        SendMessage(clipEvent.message);
+        // The death clip cuts a playing clip short: its later events never come.
+        if (!animator.GetBool(Animator.StringToHash("Dead")))
+            SendMessage(clipEvent.message);
     }
 }
 

@@ -37,7 +37,13 @@ public class EnemyTests
         Assert.True(player.GetComponent<Character>().health < 100);
         Assert.True(pushedBack > 1, $"pushed back {pushedBack}");
 
-        Game.Play("move 0 0", "wait 100", "attack1", "wait 40", "attack1", "wait 40", "attack1", "wait 40");
+        Game.Play("move 0 0", "wait 100", "attack1", "wait 40", "attack1", "wait 40");
+        // The last hit lands as it swings: dead, its blow never lands.
+        for (float cooldown = float.MaxValue; enemy.attackCooldown <= cooldown && Time.time < 20; Game.Play("wait 1"))
+            cooldown = enemy.attackCooldown;
+        int health = player.GetComponent<Character>().health;
+        Game.Play("attack1", "wait 60");
+        Assert.Equal(health, player.GetComponent<Character>().health);
         Assert.Equal(EnemyState.Dead, enemy.state);
         Assert.False(enemy.agent.enabled);
         Assert.Equal(0, enemy.GetComponentInChildren<Slider>().value);
