@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using PlatformerCharacter;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -61,6 +63,8 @@ public static class Host
                 EngineLoop.Step(int.Parse(words[1]));
                 Release();
                 Console.WriteLine(Status());
+                if (Radio() is string radio)
+                    Console.WriteLine(radio);
                 break;
             case "move":
             case "look":
@@ -125,9 +129,25 @@ public static class Host
             return;
         }
         var parameters = method.GetParameters();
+        // An event trigger (a selection move) passes the EventSystem's event data.
         var arguments = parameters.Length == 0 ? null
+            : parameters[0].ParameterType == typeof(BaseEventData) ? new object[] { new BaseEventData(EventSystem.current) }
             : new[] { Convert.ChangeType(argument ?? "0", parameters[0].ParameterType, CultureInfo.InvariantCulture) };
         method.Invoke(component, arguments);
+    }
+
+    /// <summary>The sniper's line on screen and his laser, what a player would see of them; null when neither shows.</summary>
+    static string Radio()
+    {
+        var dialog = Object.FindObjectOfType<SniperDialog>();
+        var line = dialog ? dialog.transform.GetChild(0).GetComponentInChildren<TextMeshProUGUI>(true) : null;
+        var laser = Object.FindObjectOfType<SniperLaser>();
+        var shown = new List<string>();
+        if (line && line.gameObject.activeInHierarchy)
+            shown.Add($"sniper: \"{line.text}\"");
+        if (laser && laser.lr.enabled)
+            shown.Add("laser on");
+        return shown.Count == 0 ? null : string.Join(", ", shown);
     }
 
     /// <summary>One line: time, the player's position, health, gold and state, and the active objective.</summary>

@@ -13,9 +13,10 @@ static class Game
 
     public static void NewSave()
     {
+        // The last test's scene is torn down first, so what it saves on the way out stays in its own save.
+        EngineLoop.Reset();
         SaveFolder = Path.Combine(Path.GetTempPath(), "stealth-platformer-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
-        EngineLoop.Reset();
     }
 
     /// <summary>A new run of the program on the current save.</summary>
