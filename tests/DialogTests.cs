@@ -4,6 +4,7 @@ using System.Reflection;
 using PlatformerSaveSystem;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -47,15 +48,20 @@ public class DialogTests
         Game.Start();
         var intro = Lines("SniperIntro");
         Game.Play("click StartMenu.StartGame", "wait 200");
+        var ended = false;
+        Field<UnityEvent>(Object.FindObjectOfType<SniperDirector>(), "onDialogEnded").AddListener(() => ended = true);
         Assert.Equal(intro[0], Line);
         Assert.False(Laser);
         Game.Play("wait 60");
         Assert.True(Laser);
         Game.Play("wait 300");
         Assert.Equal(intro[1], Line);
+        Game.Play("wait 250");
+        Assert.False(LineShown || ended);
         // The director ends a second after the lines and hides the laser 2 s later.
-        Game.Play("wait 450");
-        Assert.False(LineShown);
+        Game.Play("wait 120");
+        Assert.True(ended && Laser);
+        Game.Play("wait 80");
         Assert.False(Laser);
 
         // The only test that asks the level's response id, whose progress is static.
