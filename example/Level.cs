@@ -86,8 +86,12 @@ public static partial class Level
         var landing = Trigger("LandingZone", new Vector3(0, 1.2f, 8), new Vector3(4, 1.6f, 4)).AddComponent<SendTriggerMessages>();
         landing.onTriggerEnter.AddListener(other =>
         {
-            if (other.CompareTag("Player"))
+            // Once: a later entry, or one on a run whose glide is already done, has nothing to stop.
+            if (other.CompareTag("Player") && startSequence.isActiveAndEnabled)
+            {
                 startSequence.Stop();
+                startSequence.enabled = false;
+            }
         });
 
         // World
