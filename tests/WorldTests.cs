@@ -37,8 +37,10 @@ public class WorldTests
         Assert.Equal("The door is locked. Find the key.", ShownTip);
         Assert.False(door.completed);
 
-        // Each press reaches the objective once.
-        Game.Play("move 0 -1", "wait 50", "move -1 0", "wait 115", "move 0 0", "wait 1");
+        // Leaving takes the objective back; each press reaches it once.
+        Game.Play("move 0 -1", "wait 50");
+        Assert.Null(Game.Player.GetComponent<Character>().interactableObjective);
+        Game.Play("move -1 0", "wait 115", "move 0 0", "wait 1");
         Assert.False(lever.completed);
         Game.Play("interact", "wait 5", "move 0 1", "wait 55", "move 0 0", "interact", "wait 5");
         Assert.True(lever.completed && chest.completed);
