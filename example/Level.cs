@@ -233,9 +233,11 @@ public static partial class Level
         stats.weapon = new WeaponInfo { damage = 10, effectModifier = 0.5f };
 
         var detection = Object("Detection", enemy.transform, Vector3.zero, IgnoreRaycast);
-        var sphere = detection.AddComponent<SphereCollider>();
-        sphere.isTrigger = true;
-        sphere.radius = 8;
+        // The field of view: 8 ahead and to each side, none behind, where the CriticalStrikeMarker is.
+        var sight = detection.AddComponent<BoxCollider>();
+        sight.isTrigger = true;
+        sight.center = new Vector3(0, 0, 4);
+        sight.size = new Vector3(16, 16, 8);
         var meter = Object("AwareMeter", detection.transform, new Vector3(0, 2.5f, 0)).AddComponent<MeshRenderer>();
         meter.materials = new[] { new Material() };
         var playerDetection = detection.AddComponent<PlayerDetection>().Set("awareMeter", meter).Set("awareMeterMaterial", new Material())
