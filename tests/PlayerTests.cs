@@ -259,16 +259,19 @@ public class PlayerTests
     {
         Game.StartPlaying();
         var enemy = Object.FindObjectOfType<CoolGuy>();
-        enemy.playerDetection.Target = Player;
         Player.position = new Vector3(0, 0, 19.5f);
-        Game.Play("wait 1", "attack2", "wait 1");
+        Game.Play("wait 30");
         Assert.NotNull(Game.Player.GetComponent<CharacterCombat>().critStrikeTarget);
+        // Once the enemy knows of the player, attack2 is a plain swing.
+        enemy.playerDetection.Target = Player;
+        Game.Play("attack2", "wait 1");
         Assert.Equal(CharacterState.Alive, Character.state);
 
+        // Behind it, out of its sight, the enemy stays unaware.
         Game.StartPlaying();
         enemy = Object.FindObjectOfType<CoolGuy>();
         Player.position = new Vector3(0, 0, 19.5f);
-        Game.Play("wait 1", "attack2", "wait 1");
+        Game.Play("wait 30", "attack2", "wait 1");
         Assert.Equal(CharacterState.DisabledNoGravity, Character.state);
         Near(Vector3.back, Player.forward);
         // The execution's damage window hits the enemy.
