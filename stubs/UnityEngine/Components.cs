@@ -292,7 +292,7 @@ namespace UnityEngine
     /// <summary>The old input manager's axes, which the host sets.</summary>
     public static class Input
     {
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var value) ? value : 0;
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;

@@ -100,6 +100,7 @@ namespace UnityEngine
             AudioListener.volume = 1;
             Debug.lines.Clear();
             InputSystem.InputSystem.RemoveAllDevices();
+            Input.axes.Clear();
             SceneManager.sceneBuilder = null;
         }
 
