@@ -100,7 +100,7 @@ namespace UnityEngine
             AudioListener.volume = 1;
             Debug.lines.Clear();
             InputSystem.InputSystem.RemoveAllDevices();
-            Input.ResetAxes();
+            Input.axes.Clear();
             SceneManager.sceneBuilder = null;
         }
 
