@@ -104,9 +104,10 @@ namespace UnityEngine
             SceneManager.sceneBuilder = null;
         }
 
+        /// <summary>The last built first, so what an object does on its way out finds the objects built before it.</summary>
         internal static void DestroyAll()
         {
-            foreach (var gameObject in gameObjects.Where(g => g.transform.parent == null).ToArray())
+            foreach (var gameObject in gameObjects.Where(g => g.transform.parent == null).Reverse().ToArray())
                 DestroyNow(gameObject);
             coroutines.Clear();
             invokes.Clear();
