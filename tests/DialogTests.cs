@@ -1,19 +1,16 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using PlatformerSaveSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Game;
 using Object = UnityEngine.Object;
 
 public class DialogTests
 {
-    static T Field<T>(object target, string name) =>
-        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-
     static SniperDialog Dialog => Object.FindObjectOfType<SniperDialog>();
     static string Line => Field<TextMeshProUGUI>(Dialog, "dialogText").text;
     static bool LineShown => Field<GameObject>(Dialog, "dialogParentObject").activeSelf;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -41,4 +42,8 @@ static class Game
     }
 
     public static GameObject Player => GameObject.FindGameObjectWithTag("Player");
+
+    /// <summary>A field of a component, private ones included, as the inspector shows it.</summary>
+    public static T Field<T>(object target, string name) =>
+        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 }

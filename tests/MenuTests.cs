@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Cinemachine;
 using PlatformerPrototype;
 using PlatformerSaveSystem;
@@ -11,13 +10,11 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 using Object = UnityEngine.Object;
 
 public class MenuTests
 {
-    static T Field<T>(object target, string name) =>
-        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
     /// <summary>Screenshots go to ~/Pictures: a temporary home keeps them out of the real one.</summary>

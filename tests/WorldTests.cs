@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using InteractableItemSystem;
 using PlatformerCharacter;
 using PlatformerEnemySystem;
@@ -10,13 +9,11 @@ using ScreenTipSystem;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Game;
 using Object = UnityEngine.Object;
 
 public class WorldTests
 {
-    static T Field<T>(object target, string name) =>
-        (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-
     /// <summary>The tip on screen, or null.</summary>
     static string ShownTip => Field<GameObject>(ScreenTipManager.Instance, "tipObject").activeSelf
         ? Field<TextMeshProUGUI>(ScreenTipManager.Instance, "tipText").text : null;
