@@ -118,7 +118,6 @@ namespace UnityEngine
         }
 
         public void SetTextureOffset(string name, Vector2 value) => textureOffsets[name] = value;
-        public Vector2 GetTextureOffset(string name) => textureOffsets.TryGetValue(name, out var value) ? value : Vector2.zero;
     }
 
     public class Renderer : Behaviour
@@ -136,10 +135,7 @@ namespace UnityEngine
 
         public AnimationCurve widthCurve = new AnimationCurve();
 
-        public int positionCount => positions.Length;
-
         public void SetPositions(Vector3[] newPositions) => positions = newPositions.ToArray();
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public struct ParticleCollisionEvent
@@ -308,7 +304,6 @@ namespace UnityEngine.AI
 
         public float speed = 3.5f;
         public float angularSpeed = 120;
-        public float stoppingDistance;
         public bool isStopped;
 
         public Vector3 velocity { get; private set; }
@@ -324,7 +319,7 @@ namespace UnityEngine.AI
         {
             var offset = destination - transform.position;
             offset.y = 0;
-            if (isStopped || offset.magnitude <= Mathf.Max(stoppingDistance, 0.01f) || Time.deltaTime <= 0)
+            if (isStopped || offset.magnitude <= 0.01f || Time.deltaTime <= 0)
             {
                 velocity = Vector3.zero;
                 return;

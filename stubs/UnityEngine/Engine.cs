@@ -18,7 +18,7 @@ namespace UnityEngine
     /// </summary>
     public static class EngineLoop
     {
-        public const float FrameStep = 1f / 60f;
+        const float frameStep = 1f / 60f;
 
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
@@ -41,9 +41,9 @@ namespace UnityEngine
         {
             inFrame = true;
             Time.frameCount++;
-            Time.unscaledDeltaTime = FrameStep;
-            Time.unscaledTime += FrameStep;
-            Time.deltaTime = FrameStep * Time.timeScale;
+            Time.unscaledDeltaTime = frameStep;
+            Time.unscaledTime += frameStep;
+            Time.deltaTime = frameStep * Time.timeScale;
             Time.time += Time.deltaTime;
             Debug.lines.Clear();
 

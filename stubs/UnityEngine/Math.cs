@@ -45,7 +45,6 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 right => new Vector3(1, 0, 0);
         public static Vector3 left => new Vector3(-1, 0, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
@@ -428,9 +427,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) => rng = new System.Random(seed);
+        static readonly System.Random rng = new System.Random();
 
         /// <summary>A float in min..max, both included.</summary>
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
@@ -447,8 +444,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
 
         public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => origin + _direction * distance;
     }
 
     public struct Bounds

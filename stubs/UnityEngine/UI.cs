@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         readonly List<Action> listeners = new List<Action>();
 
         public void AddListener(Action call) => listeners.Add(call);
-        public void RemoveListener(Action call) => listeners.Remove(call);
 
         public void Invoke()
         {
@@ -28,7 +27,6 @@ namespace UnityEngine.Events
         readonly List<Action<T0>> listeners = new List<Action<T0>>();
 
         public void AddListener(Action<T0> call) => listeners.Add(call);
-        public void RemoveListener(Action<T0> call) => listeners.Remove(call);
 
         public void Invoke(T0 arg0)
         {
@@ -43,7 +41,6 @@ namespace UnityEngine.Events
         readonly List<Action<T0, T1, T2>> listeners = new List<Action<T0, T1, T2>>();
 
         public void AddListener(Action<T0, T1, T2> call) => listeners.Add(call);
-        public void RemoveListener(Action<T0, T1, T2> call) => listeners.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
