@@ -16,6 +16,8 @@ static class Game
     {
         // The last test's scene is torn down first, so what it saves on the way out stays in its own save.
         EngineLoop.Reset();
+        if (Directory.Exists(SaveFolder))
+            Directory.Delete(SaveFolder, true);
         SaveFolder = Path.Combine(Path.GetTempPath(), "stealth-platformer-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
     }
