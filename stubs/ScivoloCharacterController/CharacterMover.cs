@@ -20,6 +20,7 @@ namespace DorlaBex.ScivoloCharacterController
 
         [Header("Mode")]
         public bool isInWalkMode = true;
+        /// <summary>Kept as the controller sets it: colliders are taken by their bounds, whose faces are floors, walls and ceilings, never slopes.</summary>
         public bool canClimbSteepSlope;
 
         [Header("Collisions")]
