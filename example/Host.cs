@@ -49,7 +49,8 @@ public static class Host
         {
             Run(words);
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException
+            || e is TargetParameterCountException || e is InvalidCastException)
         {
             Console.WriteLine(Usage);
         }

@@ -82,6 +82,7 @@ public class Menu : MonoBehaviour
             {
                 cameraMode = false;
                 objectiveUI.gameObject.SetActive(true);
+                sniperDialogUI.gameObject.SetActive(true);
             }
         }
     }
@@ -179,6 +180,7 @@ public class Menu : MonoBehaviour
         {
             cameraMode = false;
             objectiveUI.gameObject.SetActive(true);
+            sniperDialogUI.gameObject.SetActive(true);
             pauseMenu.SetActive(true);
         }
     }

@@ -40,6 +40,7 @@ public class MenuTests
         var startMenu = Find<StartMenu>().gameObject;
         var menu = Find<Menu>();
         var objectives = Find<ObjectiveDisplayManager>().gameObject;
+        var sniperDialog = Find<SniperDialog>().gameObject;
         Game.Play("wait 60");
         Assert.Equal(0, Time.timeScale);
         Game.Play("click StartMenu.StartGame", "wait 200");
@@ -60,6 +61,13 @@ public class MenuTests
         Assert.Single(Directory.GetFiles(pictures));
         Assert.True(objectives.activeSelf);
         Assert.Equal(1, Time.timeScale);
+        // Leaving camera mode without a screenshot, by resuming or by Back, shows the overlays again.
+        Game.Play("start", "click Menu.CameraMode", "start");
+        Assert.True(sniperDialog.activeSelf && objectives.activeSelf);
+        Game.Play("start", "click Menu.CameraMode", "click Menu.Back");
+        Assert.True(sniperDialog.activeSelf && objectives.activeSelf);
+        Assert.Equal(new[] { true, false, false }, Pages(menu));
+        Game.Play("start");
 
         Game.Play("start", "click Menu.Restart", "wait 1");
         Assert.NotSame(menu, Find<Menu>());
@@ -129,6 +137,8 @@ public class MenuTests
         Game.NewSave();
         Game.Start();
         var input = Game.Player.GetComponent<StarterAssetsInputs>();
+        // A click with arguments the method cannot take prints the usage, as other mistakes do.
+        Game.Play("click Character.OnDamageTaken 10", "click Objective.Interact");
         Game.Play("gamepad on", "click StartMenu.StartGame", "wait 30", "jump", "interact");
         Assert.False(input.jump || input.interact);
 

@@ -252,6 +252,10 @@ public class PlayerTests
         Until(() => Controller.IsGrounded);
         Game.Play("wait 1");
         Assert.False(weapon.dealingDamage);
+
+        // A swing whose damage window closed in the air ends on landing too, so the parachute opens.
+        Game.Play("jump", "wait 19", "jump", "wait 5", "attack1", "wait 90", "jump", "wait 19", "jump", "wait 30", "parachute 1", "wait 10");
+        Assert.Equal(2.5f, FallSpeed(), 0.05f);
     }
 
     [Fact]
@@ -277,6 +281,11 @@ public class PlayerTests
         // The execution's damage window hits the enemy.
         Game.Play("wait 40");
         Assert.Equal(20, enemy.health);
+        // Once control is back a roll works again.
+        Game.Play("wait 140");
+        var start = Player.position;
+        Game.Play("roll", "wait 40");
+        Assert.Equal(1.03f, (Player.position - start).magnitude, 0.05f);
     }
 
     [Fact]

@@ -197,7 +197,8 @@ public class WorldTests
         int alarms = 0;
         StealthEventSystem.Instance.OnAudibleEvent.AddListener((source, position, loudness) => alarms += loudness == 1 ? 1 : 0);
 
-        Game.Play("move 0 1", "wait 75", "move 0 0", "wait 330");
+        // Entered later than alarmResetDuration after the start, it still waits for the player to leave.
+        Game.Play("wait 330", "move 0 1", "wait 75", "move 0 0", "wait 330");
         Assert.True(light.activeSelf);
         Assert.Equal(1, alarms);
         // Back in before the reset: no second sound.

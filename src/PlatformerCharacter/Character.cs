@@ -171,8 +171,8 @@ namespace PlatformerCharacter
             }
         
             onEnable?.Invoke();
-            // Clearing the cooldown lets the character attack as soon as control returns.
-            _combat.attackCooldown = 0;
+            // Clearing the cooldown lets the character attack and roll as soon as control returns.
+            _combat.attackCooldown = float.MinValue;
             state = CharacterState.Alive;
         }
         

@@ -114,9 +114,8 @@ namespace PlatformerCharacter
 
         private void StopAirAttack(bool isGrounded)
         {
-            // Ends the air attack only once the player is on the floor while the weapon is still
-            // dealing damage.
-            if(airAttacking && isGrounded && weaponManager.dealingDamage)
+            // Ends the air attack once the player is on the floor, stopping any damage still dealt.
+            if(airAttacking && isGrounded)
             {
                 weaponManager.StopDealingDamage();
                 airAttacking = false;

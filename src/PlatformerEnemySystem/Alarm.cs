@@ -73,6 +73,7 @@ namespace PlatformerEnemySystem{
 
         private void TriggerAlarm(Collider other){
             alarmSounded = true;
+            alarmResetTimer = 0f;
             // Alerts enemies with a noise at the player's position and strength 1.
             StealthEventSystem.Instance.OnAudibleEvent.Invoke(other, other.transform.position, 1f);
             onAlarmTrigger.Invoke();
