@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using PlatformerCharacter;
+using PlatformerEnemySystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -160,7 +161,9 @@ public static class Host
         var character = player.GetComponent<Character>();
         var objective = Object.FindObjectOfType<ObjectiveDisplayManager>()?.objectiveItems
             .FirstOrDefault(i => i && i.State == ObjectiveItemState.Active)?.label.text ?? "-";
+        var enemy = Object.FindObjectOfType<EnemyBehaviour>();
         return $"[{Time.time:F2}s] player {player.transform.position} health {character.health} " +
-            $"gold {player.GetComponent<CharacterCollectables>().gold} {character.state} {player.GetComponent<CharacterClimber>().mode} | objective: {objective}";
+            $"gold {player.GetComponent<CharacterCollectables>().gold} {character.state} {player.GetComponent<CharacterClimber>().mode} | objective: {objective}" +
+            (enemy ? $" | enemy {enemy.transform.position} {enemy.state}" : "");
     }
 }

@@ -207,6 +207,8 @@ public static partial class Level
     {
         var level = Object("Level");
         Box("Ground", level.transform, new Vector3(0, -0.5f, 10), new Vector3(40, 1, 60));
+        // Cover that hides the alarm zone's right end from the enemy.
+        Box("Cover", level.transform, new Vector3(2.5f, 1, 13.5f), new Vector3(2, 2, 1));
         Box("ClimbableWall", level.transform, new Vector3(0, 1.75f, -5.5f), new Vector3(6, 3.5f, 1), ClimbableLayer);
         var ledge = Object("Ledge", level.transform, new Vector3(0, 3.51f, -5.5f));
         var mesh = new Mesh();
@@ -235,6 +237,8 @@ public static partial class Level
         var stats = ScriptableObject.CreateInstance<EnemyStats>();
         stats.maxHealth = 30;
         stats.weapon = new WeaponInfo { damage = 10, effectModifier = 0.5f };
+        stats.maxHearingDistance = 16;
+        stats.noticeSound = Clip("Notice");
 
         var detection = Object("Detection", enemy.transform, Vector3.zero, IgnoreRaycast);
         // The field of view: 8 ahead and to each side, none behind, where the CriticalStrikeMarker is.
@@ -247,6 +251,7 @@ public static partial class Level
         var playerDetection = detection.AddComponent<PlayerDetection>().Set("awareMeter", meter).Set("awareMeterMaterial", new Material())
             .Set("emptyToFullRange", new Vector2(0, 1));
         playerDetection.visibleLayers = 1;
+        playerDetection.visibleRange = 12;
 
         var healthBar = Object("HealthBar", enemy.transform, new Vector3(0, 2.3f, 0));
         var coolGuy = enemy.AddComponent<CoolGuy>().Set("healthBar", healthBar.AddComponent<HealthBar>().Set("slider", healthBar.AddComponent<Slider>()))

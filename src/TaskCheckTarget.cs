@@ -2,7 +2,8 @@ using BehaviorTree;
 using UnityEngine;
 
 /// <summary>
-/// Succeeds while the enemy has a target, sharing its position with the rest of the tree.
+/// Succeeds while the enemy has a target, sharing its position with the rest of the tree. A target
+/// out of sight for inspectDuration is forgotten.
 /// </summary>
 public class TaskCheckTarget : Node
 {
@@ -15,7 +16,19 @@ public class TaskCheckTarget : Node
 
     public override NodeState Evaluate()
     {
-        Transform target = enemy.playerDetection.Target;
+        var detection = enemy.playerDetection;
+
+        // Seeing the target, or having just taken it, starts the count over.
+        if (detection.Target != null && (detection.CanSeePlayer || enemy.state != PlatformerEnemySystem.EnemyState.Attacking))
+        {
+            enemy.inspectTimer = enemy.stats.inspectDuration;
+        }
+        else if (detection.Target != null && (enemy.inspectTimer -= Time.deltaTime) <= 0)
+        {
+            detection.ForgetPlayer();
+        }
+
+        Transform target = detection.Target;
 
         if (target == null)
         {

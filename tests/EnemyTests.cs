@@ -60,6 +60,8 @@ public class EnemyTests
         var enemy = Enemy;
         var player = Game.Player;
         Wall(17);
+        // Heard unseen, the alarm on the way would send it to look.
+        Object.FindObjectOfType<Alarm>().Online = false;
         // Stopped by the wall within the detection trigger, and within reach of the enemy.
         Game.Play("move 0 1", "wait 180", "move 0 0");
         Assert.Null(enemy.playerDetection.Target);
@@ -103,14 +105,14 @@ public class EnemyTests
         var noise = StealthEventSystem.Instance.OnAudibleEvent;
         var collider = player.GetComponent<Collider>();
         var position = player.transform.position;
-        // Unseen, a noise carries half as far: loudness 1 reaches 5 m.
+        // Unseen, a noise carries half as far: loudness 1 reaches 8 m.
         var wall = Wall(12);
         noise.Invoke(collider, position, 1);
         Assert.Equal(Vector3.zero, detection.TargetsLastSeenPosition);
         Object.Destroy(wall.gameObject);
         Game.Play("wait 1");
-        // Seen, loudness 0.8 reaches 8 m, short of the player.
-        noise.Invoke(collider, position, 0.8f);
+        // Seen, loudness 0.5 reaches 8 m, short of the player.
+        noise.Invoke(collider, position, 0.5f);
         Assert.Null(detection.Target);
         Assert.Equal(Vector3.zero, detection.TargetsLastSeenPosition);
         // Heard and seen beyond hearingToAttackingMaxDistance: only the last-seen position moves.
@@ -124,6 +126,80 @@ public class EnemyTests
         Assert.Equal(player.transform.position, detection.TargetsLastSeenPosition);
         Game.Play("wait 2");
         Assert.False(meter.gameObject.activeSelf);
+    }
+
+    /// <summary>Steps frames until done, at most max.</summary>
+    static void Until(System.Func<bool> done, int max = 600)
+    {
+        for (int i = 0; i < max && !done(); i++)
+            Game.Play("wait 1");
+    }
+
+    static void NearHome(Vector3 expected, Vector3 actual) =>
+        Assert.True(Vector3.Scale(expected - actual, Vector3.right + Vector3.forward).magnitude < 0.1f, $"{actual} is not at {expected}");
+
+    [Fact]
+    public void ATargetOutOfSightIsForgottenLookedForWhereLastSeenAndTheEnemyWalksHome()
+    {
+        Game.StartPlaying();
+        var enemy = Enemy;
+        var detection = enemy.playerDetection;
+        Game.Play("move 0 1");
+        Until(() => Game.Player.GetComponent<Character>().health < 100);
+
+        // Sprinting off beyond its 12 m sight.
+        float seen = 0;
+        void Run(string move, int frames)
+        {
+            Game.Play(move);
+            for (int i = 0; i < frames; i++)
+            {
+                Game.Play("wait 1");
+                if (detection.Target != null && enemy.inspectTimer == enemy.stats.inspectDuration)
+                    seen = Time.time;
+            }
+        }
+        Game.Play("sprint 1");
+        Run("move 0 -1", 90);
+        Run("move -1 0", 120);
+        Run("move 0 -1", 90);
+        Run("move 0 0", 0);
+        Assert.NotNull(detection.Target);
+        Until(() => detection.Target == null);
+        Assert.Equal(5f, Time.time - seen, 0.05f);
+        Assert.Equal(EnemyState.Inspecting, enemy.state);
+
+        // It looks where it last saw the player, then walks home.
+        var spot = detection.TargetsLastSeenPosition;
+        Until(() => enemy.state != EnemyState.Inspecting);
+        NearHome(spot, enemy.transform.position);
+        Assert.Equal(EnemyState.Patrolling, enemy.state);
+        Game.Play("wait 600");
+        NearHome(new Vector3(0, 0, 18), enemy.transform.position);
+        Assert.Null(detection.Target);
+    }
+
+    [Fact]
+    public void ANoiseFromAPlayerItCannotSeeSendsTheEnemyToLookThenHome()
+    {
+        Game.StartPlaying();
+        var enemy = Enemy;
+        // Into the alarm zone behind the cover: the alarm's noise, heard unseen at 7.6 m.
+        Game.Play("move 0 1", "wait 35", "move 1 0", "wait 45", "move 0 1");
+        Until(() => enemy.state == EnemyState.Inspecting, 60);
+        Assert.Null(enemy.playerDetection.Target);
+        Assert.Contains(Object.FindObjectOfType<AudioSourcePool>().GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "Notice");
+
+        // Sprinting off unseen while it comes to look.
+        Game.Play("move 0 0", "sprint 1", "move 1 -1", "wait 90", "move 0 -1", "wait 30", "move 0 0");
+        Game.Play("wait 180");
+        NearHome(new Vector3(3, 0, 11), enemy.transform.position);
+        Assert.Equal(EnemyState.Inspecting, enemy.state);
+        Game.Play("wait 300");
+        Assert.Equal(EnemyState.Patrolling, enemy.state);
+        Game.Play("wait 300");
+        NearHome(new Vector3(0, 0, 18), enemy.transform.position);
+        Assert.Null(enemy.playerDetection.Target);
     }
 
     /// <summary>

@@ -5,8 +5,9 @@ using PlatformerWeaponSystem;
 namespace PlatformerEnemySystem
 {
     /// <summary>
-    /// Chases and attacks the target while there is one, otherwise walks back home. It declares no
-    /// Start, so BehaviourTree.Start builds the tree.
+    /// Chases and attacks the target while there is one, goes to look where it last saw or heard
+    /// the player, otherwise walks back home. It declares no Start, so BehaviourTree.Start builds
+    /// the tree.
     /// </summary>
     public class CoolGuyBT : BehaviourTree
     {
@@ -27,6 +28,7 @@ namespace PlatformerEnemySystem
                     new TaskGoToTarget(enemy),
                     new TaskAttack(enemy)
                 }),
+                new TaskInspect(enemy),
                 new TaskReturnHome(enemy)
             });
         }
