@@ -18,14 +18,17 @@ public class TaskCheckTarget : Node
     {
         var detection = enemy.playerDetection;
 
-        // Seeing the target, or having just taken it, starts the count over.
-        if (detection.Target != null && (detection.CanSeePlayer || enemy.state != PlatformerEnemySystem.EnemyState.Attacking))
+        if (detection.Target != null)
         {
-            enemy.inspectTimer = enemy.stats.inspectDuration;
-        }
-        else if (detection.Target != null && (enemy.inspectTimer -= Time.deltaTime) <= 0)
-        {
-            detection.ForgetPlayer();
+            // Seeing the target, or having just taken it, starts the count over.
+            if (detection.CanSeePlayer || enemy.state != PlatformerEnemySystem.EnemyState.Attacking)
+            {
+                enemy.inspectTimer = enemy.stats.inspectDuration;
+            }
+            else if ((enemy.inspectTimer -= Time.deltaTime) <= 0)
+            {
+                detection.ForgetPlayer();
+            }
         }
 
         Transform target = detection.Target;
