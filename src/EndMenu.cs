@@ -63,9 +63,9 @@ public class EndMenu : MonoBehaviour
 
         while (timer > 0f)
         {
-            // timer runs from 1 down to 0 over fadingDuration seconds; deltaTime is scaled, so the
-            // fade stalls if timeScale is 0.
-            timer -= Time.deltaTime / fadingDuration;
+            // timer runs from 1 down to 0 over fadingDuration seconds of real time, so the fade
+            // also runs while timeScale is 0.
+            timer -= Time.unscaledDeltaTime / fadingDuration;
 
             // The curve is read backwards and inverted, so alpha goes from 1 - curve(1) to 1 -
             // curve(0).

@@ -155,9 +155,8 @@ public class ObjectiveDisplayManager : MonoBehaviour
 
     public IEnumerator FadeIn()
     {
-        // Resuming from current alpha keeps an interrupted fade from jumping; alpha is used as
-        // elapsed seconds.
-        float time = cg.alpha;
+        // Converts current alpha to elapsed seconds so an interrupted fade does not jump.
+        float time = cg.alpha * (fadingDuration / 2);
 
         while (time < fadingDuration / 2)
         {

@@ -39,8 +39,8 @@ public class ParticleSystemPool : MonoBehaviour {
 			UpdatePool();
 			UpdatePoolTransforms();
 			UpdateParticleSystemColor(colors);
+			Play(modifiers);
 		}
-		Play(modifiers);
 	}
 
 	private void UpdatePool() {

@@ -112,7 +112,7 @@ public class PlayerGoldUI : MonoBehaviour
 
     public IEnumerator FadeIn()
     {
-        float time = cg.alpha;
+        float time = cg.alpha * fadingDuration;
 
         while (time < fadingDuration)
         {

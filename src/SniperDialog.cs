@@ -29,7 +29,7 @@ public class SniperDialog : MonoBehaviour
     private bool interruptedSoundPlaying;
     private float skipCooldownTimer;
 
-    private void Start()
+    private void Awake()
     {
         dialogHistory = SaveSystem.LoadDialogHistory();
         UpdateUITexts(dialogHistory);

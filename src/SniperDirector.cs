@@ -88,6 +88,8 @@ public class SniperDirector : MonoBehaviour {
 	void OnDisable() {
 		// Disabling always hides the laser and cuts the dialog short, whatever
 		// hideLaserOnDialogEnd is set to.
+		Sniper.Instance.CancelInvoke("ShowLaser");
+		CancelInvoke("OnDialogEnd");
 		Sniper.Instance.HideLaser(laserHideDelay);
 		Sniper.Instance.InterruptDialog();
 	}

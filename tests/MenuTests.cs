@@ -119,9 +119,12 @@ public class MenuTests
         SaveSystem.SaveGold(42);
         SaveSystem.SavePersistentObjectState("CoolGuy", new PersistentObjectState(true));
         Game.Start();
+        // Opened while paused, it fades in on real time all the same.
+        Game.Play("start");
         Find<ObjectiveManager>().onAllObjectivesComplete.Invoke();
-        Game.Play("wait 1");
+        Game.Play("wait 200");
         var end = Find<EndMenu>();
+        Assert.Equal(1, end.GetComponent<CanvasGroup>().alpha);
         var stats = new[] { "timerText", "killText", "goldText", "cratesDestroyedText" }.Select(f => Field<TextMeshProUGUI>(end, f).text);
         Assert.Equal(new[] { "2:05", "1 / 1", "42", "0 / 1" }, stats);
 

@@ -109,6 +109,14 @@ public class PlayerTests
         Assert.True(Mathf.Abs(platform.position.z - z) > 1);
         Near(offset, Player.position - platform.position);
 
+        // Ground with no parent is plain ground to walk on.
+        var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+        ground.transform.position = new Vector3(100, -0.5f, 0);
+        ground.size = new Vector3(4, 1, 4);
+        Player.position = new Vector3(100, 0, 0);
+        Game.Play("wait 5", "move 0 1", "wait 30", "move 0 0");
+        Assert.True((Player.position - new Vector3(100, 0, 0)).magnitude > 0.5f && Controller.IsGrounded);
+
         Player.position = new Vector3(-6, 0, 6);
         Controller.pushVelocity = new Vector3(6, 0, 0);
         Game.Play("wait 10");
@@ -275,8 +283,13 @@ public class PlayerTests
         Game.StartPlaying();
         enemy = Object.FindObjectOfType<CoolGuy>();
         Player.position = new Vector3(0, 0, 19.5f);
-        Game.Play("wait 30", "attack2", "wait 1");
+        // A strike that cuts a hit's rumble short stops the motors.
+        Game.Play("gamepad on", "wait 30");
+        Character.OnDamageTaken(1, 1);
+        Game.Play("attack2", "wait 1");
         Assert.Equal(CharacterState.DisabledNoGravity, Character.state);
+        Game.Play("wait 30");
+        Assert.True(UnityEngine.InputSystem.Gamepad.current.hapticsPaused);
         Near(Vector3.back, Player.forward);
         // The execution's damage window hits the enemy.
         Game.Play("wait 40");
@@ -330,6 +343,10 @@ public class PlayerTests
         character.OnDamageTaken(100, 0);
         Assert.Equal(100, character.health);
         GlobalCombatManager.Instance.testing = false;
+        character.Set("invincible", true);
+        character.OnDamageTaken(100, 0);
+        Assert.Equal(100, character.health);
+        character.Set("invincible", false);
         character.OnDamageTaken(100, 0);
         Assert.Equal(CharacterState.Dead, character.state);
         Assert.Equal(0, Object.FindObjectOfType<PlayerHealthUI>().Value);

@@ -95,6 +95,8 @@ namespace PlatformerCharacter
     
         public override void OnDamageTaken(int damage, float effectModifier)
         {
+            if (invincible)
+                return;
             health -= damage;
             // Health can drop below zero. In testing mode it is refilled instead of the character
             // dying.
@@ -110,8 +112,8 @@ namespace PlatformerCharacter
             }
             else if (effectModifier > GlobalCombatManager.Instance.characterReactThreshold)
             {
-                // React must come before the rumble starts: its Disable stops all coroutines,
-                // which would cut the rumble off before it pauses.
+                // React must come before the rumble starts: its Disable stops all coroutines and
+                // pauses the motors, which would cut the rumble off.
                 React(effectModifier);
                 itemSlot.BreakItemInSlot();
                 if (Gamepad.current != null)
@@ -147,6 +149,9 @@ namespace PlatformerCharacter
         
             // Cancel any existing disables or AOE effects, etc
             StopAllCoroutines();
+            // A rumble stopped here never pauses itself.
+            if (Gamepad.current != null)
+                Gamepad.current.PauseHaptics();
             StartCoroutine(DisableRoutine(onEnable, duringDisable, duration));
         }
         

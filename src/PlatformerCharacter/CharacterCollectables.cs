@@ -35,7 +35,7 @@ namespace PlatformerCharacter
 
             if (cachedPS)
             {
-                cachedPS.GetCollisionEvents(other, collisionEvents);
+                cachedPS.GetCollisionEvents(gameObject, collisionEvents);
 
                 // Each particle collision adds one gold, and the total is saved right away.
                 gold += collisionEvents.Count;

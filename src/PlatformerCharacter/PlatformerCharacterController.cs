@@ -274,7 +274,7 @@ namespace PlatformerCharacter
             if (groundDetected)
             {
                 // Check if platform
-                isOnMovingPlatform = groundInfo.collider.transform.parent.TryGetComponent(out movingPlatform);
+                isOnMovingPlatform = groundInfo.collider.transform.parent != null && groundInfo.collider.transform.parent.TryGetComponent(out movingPlatform);
             }
         }
 

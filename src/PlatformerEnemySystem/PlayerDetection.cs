@@ -48,7 +48,13 @@ namespace PlatformerEnemySystem
 			StealthEventSystem.Instance.OnAudibleEvent.AddListener(OnAudibleEvent);
 			// A per-enemy copy keeps meter changes off the shared material asset.
 			awareMeterMaterialInstance = new Material(awareMeterMaterial);
-			awareMeter.materials[0] = awareMeterMaterialInstance;
+			awareMeter.material = awareMeterMaterialInstance;
+		}
+
+		private void OnDestroy()
+		{
+			StealthEventSystem.Instance.OnAudibleEvent.RemoveListener(OnAudibleEvent);
+			Destroy(awareMeterMaterialInstance);
 		}
 
 		private void Update()

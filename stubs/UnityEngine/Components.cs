@@ -126,7 +126,11 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer
     {
-        public Material[] materials = new Material[0];
+        [SerializeField] Material[] sharedMaterials = new Material[0];
+
+        /// <summary>A copy of the array, as the engine hands out: setting an element of it changes nothing.</summary>
+        public Material[] materials { get => (Material[])sharedMaterials.Clone(); set => sharedMaterials = (Material[])value.Clone(); }
+        public Material material { get => sharedMaterials[0]; set => sharedMaterials[0] = value; }
     }
 
     public class LineRenderer : Renderer
@@ -212,11 +216,11 @@ namespace UnityEngine
             return hits;
         }
 
-        /// <summary>The particles of the delivery in progress.</summary>
+        /// <summary>The particles of the delivery in progress that hit go.</summary>
         public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents)
         {
             collisionEvents.Clear();
-            collisionEvents.AddRange(delivering);
+            collisionEvents.AddRange(delivering.Where(e => e.colliderComponent && e.colliderComponent.gameObject == go));
             return collisionEvents.Count;
         }
     }

@@ -196,6 +196,9 @@ namespace UnityEngine
         /// <summary>Calls the named method after time seconds of scaled time.</summary>
         public void Invoke(string methodName, float time) =>
             EngineLoop.invokes.Add((this, methodName, Time.time + time));
+
+        public void CancelInvoke(string methodName) =>
+            EngineLoop.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
     }
 
     public class YieldInstruction

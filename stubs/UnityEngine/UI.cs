@@ -41,6 +41,7 @@ namespace UnityEngine.Events
         readonly List<Action<T0, T1, T2>> listeners = new List<Action<T0, T1, T2>>();
 
         public void AddListener(Action<T0, T1, T2> call) => listeners.Add(call);
+        public void RemoveListener(Action<T0, T1, T2> call) => listeners.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
