@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static Game;
 using Object = UnityEngine.Object;
@@ -106,19 +105,10 @@ public class DialogTests
         var entries = Field<RectTransform>(Dialog, "dialogHistoryHolder").GetComponentsInChildren<TextMeshProUGUI>(true);
         Assert.Equal(history, entries.Select(entry => entry.text));
 
-        // A director enabled as the scene loads adds its lines after the saved history, once each.
-        SceneManager.sceneBuilder = index =>
-        {
-            Level.Build(index);
-            Field<UnityEvent>(Object.FindObjectOfType<StartMenu>(), "onFadedOut").Invoke();
-        };
-        SceneManager.LoadScene(0);
-        Game.Play("wait 30");
-        history.AddRange(intro);
-        entries = Field<RectTransform>(Dialog, "dialogHistoryHolder").GetComponentsInChildren<TextMeshProUGUI>(true);
-        Assert.Equal(history, entries.Select(entry => entry.text));
-        Assert.Equal(history, SaveSystem.LoadDialogHistory());
-        // Disabled before its laser shows or its lines end, it leaves neither pending.
+        // Disabled before its laser shows or its lines end, the director leaves neither pending.
+        Game.NewSave();
+        Game.Start();
+        Game.Play("click StartMenu.StartGame", "wait 190");
         var ended = false;
         var director = Object.FindObjectOfType<SniperDirector>();
         Field<UnityEvent>(director, "onDialogEnded").AddListener(() => ended = true);

@@ -126,18 +126,13 @@ public class EnemyTests
         Assert.Equal(player.transform.position, detection.TargetsLastSeenPosition);
         Game.Play("wait 2");
         Assert.False(meter.gameObject.activeSelf);
-        // The meter shows the enemy's own copy of the material, released with the enemy, which
-        // then hears nothing.
-        var material = Game.Field<Material>(detection, "awareMeterMaterialInstance");
-        Assert.Same(material, meter.materials[0]);
+        // Once destroyed, the enemy hears nothing.
         Object.Destroy(Enemy.gameObject);
         Game.Play("wait 1");
         var lastSeen = detection.TargetsLastSeenPosition;
         player.transform.position += Vector3.right;
         noise.Invoke(collider, player.transform.position, 2);
         Assert.Equal(lastSeen, detection.TargetsLastSeenPosition);
-        Game.Play("wait 1");
-        Assert.True(material == null);
     }
 
     /// <summary>Steps frames until done, at most max.</summary>

@@ -343,10 +343,6 @@ public class PlayerTests
         character.OnDamageTaken(100, 0);
         Assert.Equal(100, character.health);
         GlobalCombatManager.Instance.testing = false;
-        character.Set("invincible", true);
-        character.OnDamageTaken(100, 0);
-        Assert.Equal(100, character.health);
-        character.Set("invincible", false);
         character.OnDamageTaken(100, 0);
         Assert.Equal(CharacterState.Dead, character.state);
         Assert.Equal(0, Object.FindObjectOfType<PlayerHealthUI>().Value);

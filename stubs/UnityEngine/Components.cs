@@ -126,11 +126,9 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer
     {
-        [SerializeField] Material[] sharedMaterials = new Material[0];
+        public Material[] materials = new Material[0];
 
-        /// <summary>A copy of the array, as the engine hands out: setting an element of it changes nothing.</summary>
-        public Material[] materials { get => (Material[])sharedMaterials.Clone(); set => sharedMaterials = (Material[])value.Clone(); }
-        public Material material { get => sharedMaterials[0]; set => sharedMaterials[0] = value; }
+        public Material material { get => materials[0]; set => materials[0] = value; }
     }
 
     public class LineRenderer : Renderer
