@@ -24,7 +24,7 @@ namespace PlatformerCharacter
         StarterAssetsInputs input;
         Animator animator;
         CharacterAnimatorHelper animatorHelper;
-        Character state;
+        Character character;
         PlatformerWeaponSystem.WeaponManager weaponManager;
         DorlaBex.ScivoloCharacterController.GroundDetector groundDetector;
 
@@ -34,12 +34,12 @@ namespace PlatformerCharacter
             input = GetComponent<StarterAssetsInputs>();
             animator = GetComponent<Animator>();
             animatorHelper = GetComponent<CharacterAnimatorHelper>();
-            state = GetComponent<Character>();
+            character = GetComponent<Character>();
 
             weaponManager = GetComponent<WeaponManager>();
             groundDetector = GetComponent<DorlaBex.ScivoloCharacterController.GroundDetector>();
 
-            attackSpeed = state.stats.attackSpeed;
+            attackSpeed = character.stats.attackSpeed;
             animator.SetFloat(animatorHelper._animIDAttackSpeed, attackSpeed);
         }
 
@@ -131,7 +131,7 @@ namespace PlatformerCharacter
                 transform.rotation = Quaternion.LookRotation(targetPosition - transform.position);
 
                 //Make rotate look towards target
-                state.Disable(CharacterState.DisabledNoGravity, duringDisable: (value) =>
+                character.Disable(CharacterState.DisabledNoGravity, duringDisable: (value) =>
                         transform.rotation = Quaternion.LookRotation(Vector3.Scale(targetPosition, (Vector3.right + Vector3.forward)) - Vector3.Scale(transform.position, (Vector3.right + Vector3.forward))), duration: 2);
 
                 //Trigger animations
