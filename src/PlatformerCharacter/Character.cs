@@ -130,7 +130,7 @@ namespace PlatformerCharacter
 
         private void UpdateHealthBar()
         {
-            hpSlider.Value = (float)health / (float)stats.health;
+            hpSlider.Value = (float)health / stats.health;
         }
         
         /// <summary>

@@ -104,7 +104,7 @@ namespace PlatformerCharacter
                 int goldAmountIndex = Mathf.RoundToInt(Mathf.Clamp01((float)goldThisFrame / collectables.maxGoldPerContainer) * (goldAudioClips.Count - 1));
 
                 if(GameManager.Instance.Debug)
-                    Debug.Log((((float)goldInAir / maxGoldInAir)).ToString() + " " + goldInAir + "/" + maxGoldInAir);
+                    Debug.Log(((float)goldInAir / maxGoldInAir).ToString() + " " + goldInAir + "/" + maxGoldInAir);
 
                 //Make volume and pitch lower when collecting more gold at once
                 float t = effectCurve.Evaluate((float)goldInAir / maxGoldInAir);
