@@ -55,7 +55,7 @@ namespace PlatformerCharacter
         [Header("Is On Wall Check")]
         public float checkSphereRadius = 0.1f;
 
-        [HeaderAttribute("Ledge Detection")]
+        [Header("Ledge Detection")]
         public Transform ledgeCheckTransform;
         public Transform wallCheckTransform;
         [SerializeField] DorlaBex.ScivoloCharacterController.CharacterCapsule characterCapsule;

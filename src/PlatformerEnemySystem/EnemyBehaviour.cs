@@ -111,7 +111,7 @@ namespace PlatformerEnemySystem
                 // The push is flattened to the horizontal plane and re-aimed every frame. The
                 // curve input |t/duration - 1| runs from 0 to 1 over the kick. For example, t 0.25
                 // of 0.5 samples the curve at 0.5.
-                player.pushVelocity = Vector3.Scale((playerDetection.Target.position - transform.position).normalized, Vector3.right + Vector3.forward)
+                player.pushVelocity = Vector3.Scale((playerDetection.Target.position - transform.position).normalized, MultiplierToMake2D)
                     * GlobalCombatManager.Instance.kickVelocityOverTime.Evaluate(Mathf.Abs(t / duration - 1))
                     * GlobalCombatManager.Instance.kickStrength;
                 // If Disable or OnDeath stop this coroutine, the resume below never runs. Disable
