@@ -8,7 +8,7 @@ using UnityEngine.InputSystem;
 public class GlobalHapticsManager : MonoBehaviour {
 	public static GlobalHapticsManager Instance { get; private set; }
 
-	[field: SerializeField]
+	[SerializeField]
 	private bool paused = true;
 
 	public class HapticsEvent {
